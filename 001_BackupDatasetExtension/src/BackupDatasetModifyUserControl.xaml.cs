@@ -193,23 +193,23 @@ namespace BackupDatasetExtension
                 if (size > 0)
                 {
                     descriptionLines.Add(
-                        string.Format(Resources.FeatureDescription_Size, WixInstallBA.SizeSuffix(selectedItem.FeatureViewModel.Size)));
+                        string.Format(SetupPagesLib.Properties.Resources.FeatureDescription_Size, WixInstallBA.SizeSuffix(selectedItem.FeatureViewModel.Size)));
                 }
 
                 if (selectedItem.FeatureViewModel.DownloadSize > 0)
                 {
                     descriptionLines.Add(
-                        string.Format(Resources.FeatureDescription_DownloadSize, WixInstallBA.SizeSuffix(selectedItem.FeatureViewModel.DownloadSize)));
+                        string.Format(SetupPagesLib.Properties.Resources.FeatureDescription_DownloadSize, WixInstallBA.SizeSuffix(selectedItem.FeatureViewModel.DownloadSize)));
                 }
 
                 if (!string.IsNullOrEmpty(selectedItem.FeatureViewModel.Comments))
                 {
-                    descriptionLines.Add(string.Format(Resources.FeatureDescription_State, selectedItem.FeatureViewModel.Comments));
+                    descriptionLines.Add(string.Format(SetupPagesLib.Properties.Resources.FeatureDescription_State, selectedItem.FeatureViewModel.Comments));
                 }
 
                 if (selectedItem.FeatureViewModel.IsPackageMajorUpgradeDetected)
                 {
-                    descriptionLines.Add(Resources.FeatureDescription_PackageUpgradeDetected);
+                    descriptionLines.Add(SetupPagesLib.Properties.Resources.FeatureDescription_PackageUpgradeDetected);
                 }
 
                 // Each entry goes on its own line, and an item with no entries shows an empty
