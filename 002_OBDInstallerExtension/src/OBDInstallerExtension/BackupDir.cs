@@ -134,7 +134,7 @@ namespace OBDInstallerExtension
                 {
                     // Each subfolder is recreated under dest before recursing, so the copy or move
                     // keeps the same relative layout.
-                    string destSubDir = Path.Combine(dest.ToString(), dirInfo.ToString());
+                    string destSubDir = Path.Combine(dest.ToString(), dirInfo.Name);
                     Directory.CreateDirectory(destSubDir);
                     var newDest = new System.IO.DirectoryInfo(destSubDir);
                     WalkDirectoryTree(dirInfo, newDest, moveIt);
