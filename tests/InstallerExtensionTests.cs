@@ -152,10 +152,11 @@ public class InstallerExtensionTests : IDisposable
     [InlineData("_UK", false, false)]
     public void ExecuteBacksUpTheWorksetTemplatesOfTheDataset(string suffix, bool retailAndTraining, bool cobie)
     {
+        string id = "Dataset" + suffix.Substring(1) + "BundleModule";
         LayDataset(suffix);
-        var burn = Start(LaunchAction.Install, RelationType.None, ("Dataset" + suffix.Substring(1) + "BundleModule", 0));
+        var burn = Start(LaunchAction.Install, RelationType.None, (id, 0));
 
-        burn.OnExecutePackageBegin("Dataset" + suffix.Substring(1) + "BundleModule", true);
+        burn.OnExecutePackageBegin(id, true);
 
         string backup = Path.Combine(Config, "backup" + suffix, @"WorkSpaces\Building_Examples\worksets");
         Assert.True(File.Exists(Template(backup, "BuildingTemplate" + suffix)));
