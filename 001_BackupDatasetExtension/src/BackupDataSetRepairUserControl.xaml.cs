@@ -161,11 +161,6 @@ namespace BackupDatasetExtension
 
         private void BackupDatasetConfigPage_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (!this.FeatureTreeView.HasItems)
-            {
-                this.FeatureDiscriptionTextBlock.Text = "";
-            }
-
             // Hiding the page resets the warning, so it shows again only if the list is still
             // empty on the next visit.
             if (!(bool)e.NewValue)
@@ -183,6 +178,10 @@ namespace BackupDatasetExtension
                 }
             }
 
+            if (!this.FeatureTreeView.HasItems)
+            {
+                this.FeatureDiscriptionTextBlock.Text = "";
+            }
         }
 
         /// <summary>

@@ -160,12 +160,6 @@ namespace BackupDatasetExtension
 
         private void BackupDatasetConfigPage_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // Clears a description left over from an earlier visit when the tree is now empty.
-            if (!this.FeatureTreeView.HasItems)
-            {
-                this.FeatureDiscriptionTextBlock.Text = "";
-            }
-
             // Hiding the page resets the warning, so it shows again only if the list is still
             // empty on the next visit.
             if (!(bool)e.NewValue)
@@ -183,6 +177,11 @@ namespace BackupDatasetExtension
                 }
             }
 
+            // Clears a description left over from an earlier visit when the tree is now empty.
+            if (!this.FeatureTreeView.HasItems)
+            {
+                this.FeatureDiscriptionTextBlock.Text = "";
+            }
         }
 
         /// <summary>

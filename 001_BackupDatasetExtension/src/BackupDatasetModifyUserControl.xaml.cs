@@ -137,11 +137,6 @@ namespace BackupDatasetExtension
         /// </summary>
         private void BackupDatasetConfigPage_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // An empty tree has no selection to describe, so the pane is cleared.
-            if (!FeatureTreeView.HasItems)
-                {
-                    FeatureDiscriptionTextBlock.Text = "";
-                }
             if(!((bool)e.NewValue))
                 {
                 // The warning is hidden on the way out, so it shows again only if the next recount
@@ -159,6 +154,12 @@ namespace BackupDatasetExtension
                 }
 
             }
+            // An empty tree has no selection to describe, so the pane is cleared once the list is
+            // rebuilt.
+            if (!FeatureTreeView.HasItems)
+                {
+                    FeatureDiscriptionTextBlock.Text = "";
+                }
         }
 
         /// <summary>

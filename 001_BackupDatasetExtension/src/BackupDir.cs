@@ -32,9 +32,8 @@ namespace BackupDatasetExtension
                 foreach (FileInfo fi in files)
                 {
                     string newpath = Path.Combine(dest.ToString(), fi.Name);
-                    // Nothing is overwritten, so a file already at the destination raises
-                    // IOException.
-                    fi.CopyTo(newpath);
+                    // A file already at the destination, from an earlier backup, is overwritten.
+                    fi.CopyTo(newpath, true);
                 }
 
                 // Now find all the subdirectories under this directory.
@@ -42,7 +41,7 @@ namespace BackupDatasetExtension
 
                 foreach (DirectoryInfo dirInfo in subDirs)
                 {
-                    string newpath = Path.Combine(dest.ToString(), dirInfo.ToString());
+                    string newpath = Path.Combine(dest.ToString(), dirInfo.Name);
                     Directory.CreateDirectory(newpath);
                     DirectoryInfo newDest = new DirectoryInfo(newpath);
                     // Resursive call for each subdirectory.
