@@ -49,11 +49,13 @@ static class Program
         for (int i = 0; i < packages.Length; i++)
         {
             bool executed = planned[i] != RequestState.None;
+            var result = Result.None;
             if (executed)
             {
-                burn.OnExecutePackageBegin(packages[i][0], true);
+                // The extension cancels a package whose backup failed.
+                result = burn.OnExecutePackageBegin(packages[i][0], true);
             }
-            Console.WriteLine("{0}: requested {1}, planned {2}, {3}", packages[i][0], requested, planned[i], executed ? "executed" : "not executed");
+            Console.WriteLine("{0}: requested {1}, planned {2}, {3}", packages[i][0], requested, planned[i], !executed ? "not executed" : result == Result.Cancel ? "cancelled" : "executed");
         }
 
         string configuration = Path.Combine(directory, "Configuration");

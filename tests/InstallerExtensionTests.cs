@@ -166,6 +166,27 @@ public class InstallerExtensionTests : IDisposable
         Assert.Equal(cobie, File.Exists(Template(backup, "COBieTemplate" + suffix)));
     }
 
+    /// <summary>
+    /// A file that another program holds open can't be copied, so the backup is incomplete and
+    /// the package is cancelled; a template that isn't there is nothing to back up.
+    /// </summary>
+    [Theory]
+    [InlineData(null, Result.None)]
+    [InlineData(@"Datasets/Dataset_US/Cells/walls.cel", Result.Cancel)]
+    [InlineData(@"WorkSpaces\Building_Examples\worksets/BuildingTemplate_US/template.dgnws", Result.Cancel)]
+    [InlineData(@"WorkSpaces\Building_Examples\worksets/BuildingTemplate_US.cfg", Result.Cancel)]
+    public void ExecuteCancelsThePackageWhenTheBackupFails(string lockedFile, Result result)
+    {
+        LayDataset("_US");
+        Directory.Delete(Path.Combine(Worksets, "COBieTemplate_US"), true);
+        var burn = Start(LaunchAction.Install, RelationType.None, ("DatasetUSBundleModule", 0));
+
+        using (lockedFile == null ? null : new FileStream(Path.Combine(Config, lockedFile), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+        {
+            Assert.Equal(result, burn.OnExecutePackageBegin("DatasetUSBundleModule", true));
+        }
+    }
+
     [Fact]
     public void ExecuteTakesTheNextBackupNameWhenOneExists()
     {

@@ -69,7 +69,7 @@ namespace OBDInstallerExtension
 
         /// <summary>
         /// Copies or moves every file under root into dest, recursing into subfolders. File errors
-        /// are only logged, so a partial backup still returns normally.
+        /// are logged, and CreateBackup then reports the backup as failed.
         /// </summary>
         private static void WalkDirectoryTree(System.IO.DirectoryInfo root,
                                              System.IO.DirectoryInfo dest,
@@ -98,7 +98,7 @@ namespace OBDInstallerExtension
                         if (moveIt)
                         {
                             // MoveTo and CopyTo both fail when the destination file exists. That
-                            // error is logged and the file stays in place.
+                            // error is logged, the file stays in place and the backup fails.
                             fi.MoveTo(destinationFile);
                         }
                         else
@@ -172,7 +172,8 @@ namespace OBDInstallerExtension
         }
         /// <summary>
         /// Backs up path\subDir\DatasetName into rootBackupDir\subDir\DatasetName. It returns false
-        /// when the config folder or the source folder is missing. The worksets pass also copies or
+        /// when the config folder or the dataset folder is missing, or when a file error was logged;
+        /// a missing workset folder has nothing to back up. The worksets pass also copies or
         /// moves sibling files named "DatasetName.*" into rootBackupDir\subDir.
         /// </summary>
         public static bool CreateBackup(string path, string rootBackupDir, string subDir,
@@ -183,6 +184,7 @@ namespace OBDInstallerExtension
                 throw new ArgumentNullException("path");
             }
             path = path.Trim();
+            int logged = log.Count;
 
             DirectoryInfo dir = null;
             try
@@ -204,7 +206,7 @@ namespace OBDInstallerExtension
                 string pathConfigFolder = configFolder;
                 string pathToMove = Path.Combine(pathConfigFolder, DatasetName);
                 if (!Directory.Exists(pathToMove))
-                    return false;
+                    return isWorkSet;
 
                 string backupFolder = Path.Combine(rootBackupDir, subDir);
                 string backupPath = Path.Combine(backupFolder, DatasetName);
@@ -272,6 +274,8 @@ namespace OBDInstallerExtension
                         }
                     }
                 }
+                if (log.Count != logged)
+                    return false;
             }
 			if (File.Exists(path))
             {
@@ -325,9 +329,8 @@ namespace OBDInstallerExtension
             return true;
         }
         /// <summary>
-        /// Only the result of the dataset-folder step decides whether worksets are backed up.
-        /// Results of the workset steps are overwritten and ignored, and the method always returns
-        /// 0.
+        /// Only the result of the dataset-folder step decides whether worksets are backed up. It
+        /// returns 0 when every step succeeded, and -1 when any step failed.
         /// </summary>
         public static int CommonBackupRoutine(string msiPackageName, bool moveIt)
         {    
@@ -335,13 +338,14 @@ namespace OBDInstallerExtension
             string DatasetName = BackupDir.GetDatasetName(msiPackageName);
             string configFolder = BackupDir.GetConfigurationFolder();
             string backupDirName = BackupDir.defineBackupPath(configFolder, DatasetName);
+            bool status = false;
             if (backupDirName == null)
             {
                 log.Add("ERROR: The directory backup could not be generated");
             }
             else
             {
-                bool status = BackupDir.CreateBackup(configFolder, backupDirName, @"Datasets", DatasetName, false, moveIt);
+                status = BackupDir.CreateBackup(configFolder, backupDirName, @"Datasets", DatasetName, false, moveIt);
                 if (status)
                 {
                     // The suffix after the first seven characters ("Dataset") names the matching
@@ -353,18 +357,18 @@ namespace OBDInstallerExtension
                     if (("_US" == DatasetName.Substring(7).ToUpper()) || ("_NM" == DatasetName.Substring(7).ToUpper()))
                     {
                         BuildingTemplate = "Multi-Use_Retail_Building" + DatasetName.Substring(7);
-                        status = BackupDir.CreateBackup(configFolder, backupDirName, @"WorkSpaces\Building_Examples\worksets", BuildingTemplate, true, moveIt);
+                        status &= BackupDir.CreateBackup(configFolder, backupDirName, @"WorkSpaces\Building_Examples\worksets", BuildingTemplate, true, moveIt);
                         BuildingTemplate = "TrainingTemplate" + DatasetName.Substring(7);
-                        status = BackupDir.CreateBackup(configFolder, backupDirName, @"WorkSpaces\Building_Examples\worksets", BuildingTemplate, true, moveIt);
+                        status &= BackupDir.CreateBackup(configFolder, backupDirName, @"WorkSpaces\Building_Examples\worksets", BuildingTemplate, true, moveIt);
                         if ((DatasetName.Substring(7).ToUpper()) == "_US")
                         {
                             BuildingTemplate = "COBieTemplate" + DatasetName.Substring(7);
-                            status = BackupDir.CreateBackup(configFolder, backupDirName, @"WorkSpaces\Building_Examples\worksets", BuildingTemplate, true, moveIt);
+                            status &= BackupDir.CreateBackup(configFolder, backupDirName, @"WorkSpaces\Building_Examples\worksets", BuildingTemplate, true, moveIt);
                         }
                     }
                 }
             }
-            return 0;
+            return status ? 0 : -1;
         }
     }
 }

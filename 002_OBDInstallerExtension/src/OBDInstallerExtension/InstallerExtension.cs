@@ -20,7 +20,8 @@ namespace OBDInstallerExtension
 
         /// <summary>
         /// Runs just before each package executes. For dataset packages whose folder already
-        /// exists, it applies the backup choice for the planned action.
+        /// exists, it applies the backup choice for the planned action, and cancels the package when
+        /// that backup fails.
         /// </summary>
         private void Application_ExecutePackageBegin(object sender, ExecutePackageBeginEventArgs e)
         {
@@ -49,14 +50,16 @@ namespace OBDInstallerExtension
                                 switch (datasetFeature.FeatureViewModel.BackupState)
                                 {
                                     case 0:
-                                        BackupDir.CommonBackupRoutine(e.PackageId, false);
+                                        if (BackupDir.CommonBackupRoutine(e.PackageId, false) != 0)
+                                            e.Result = Result.Cancel;
                                         isPackageFinded = true;
                                         break;
                                     case 1: // Dataset only
                                         isPackageFinded = true;
                                         break;
                                     case 2: // Dataset Only + WS
-                                        BackupDir.CommonBackupRoutine(e.PackageId, true);
+                                        if (BackupDir.CommonBackupRoutine(e.PackageId, true) != 0)
+                                            e.Result = Result.Cancel;
                                         isPackageFinded = true;
                                         break;
                                     case 3: // Don't Backup => remove
@@ -77,7 +80,8 @@ namespace OBDInstallerExtension
                                     case 1: // Dataset Only 
                                         // State 1 on modify moves the dataset away, which leaves
                                         // the folder empty for the package.
-                                        BackupDir.CommonBackupRoutine(e.PackageId, true); // performe a move backup (config only) 
+                                        if (BackupDir.CommonBackupRoutine(e.PackageId, true) != 0) // performe a move backup (config only) 
+                                            e.Result = Result.Cancel;
                                         isPackageFinded = true; 
                                         break;                                    
                                     default:    // (Don't Backup / Dataset + WS)
@@ -91,7 +95,8 @@ namespace OBDInstallerExtension
                                 {
                                     case 1:
                                         // Force Backup current dataset
-                                        BackupDir.CommonBackupRoutine(e.PackageId, false);
+                                        if (BackupDir.CommonBackupRoutine(e.PackageId, false) != 0)
+                                            e.Result = Result.Cancel;
                                         isPackageFinded = true;
                                         break;
                                     default:
@@ -114,7 +119,8 @@ namespace OBDInstallerExtension
                                         case 1: // Dataset Only 
                                             // This copies the folder, leaving the original, before
                                             // the package is removed.
-                                            BackupDir.CommonBackupRoutine(e.PackageId, false); // performe a non move backup
+                                            if (BackupDir.CommonBackupRoutine(e.PackageId, false) != 0) // performe a non move backup
+                                                e.Result = Result.Cancel;
                                             isPackageFinded = true;
                                             break;
                                         default:
