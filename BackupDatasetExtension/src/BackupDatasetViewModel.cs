@@ -1,7 +1,6 @@
 namespace BackupDatasetExtension
 {
     using WixInstallBA;
-    using BackupDatasetExtension;
 
     public class BackupDatasetViewModel : SetupNotifyPropertyChanged
     {
@@ -10,10 +9,10 @@ namespace BackupDatasetExtension
         /// </summary>
         public BackupDatasetViewModel()
         {
-            WixInstallBA.SetupModel.PlannedActionChanged += new LaunchActionChanged(IsLaunchActionChanged);
+            WixInstallBA.SetupModel.PlannedActionChanged += new LaunchActionChanged(OnPlannedActionChanged);
         }
 
-        void IsLaunchActionChanged(object sender, Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LaunchAction e)
+        void OnPlannedActionChanged(object sender, Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LaunchAction e)
         {
             // The switch reads the current PlannedAction, not the event argument.
             switch (WixInstallBA.SetupModel.PlannedAction)

@@ -64,7 +64,7 @@ namespace BackupDatasetExtension
 
             if (DatasetName == null)
                 {
-                    throw new System.ArgumentNullException("DatsetName");
+                    throw new System.ArgumentNullException("DatasetName");
                 }
 
             // Both arguments are trimmed, so surrounding spaces do not end up in the folder names.
@@ -101,22 +101,22 @@ namespace BackupDatasetExtension
             //1.Parse the name of MSI package for the directory name
             //2.Check if the name direcory is present inside "ConfigurationDirectory\Configuration\Datasets\"
 
-            string PolishedString = msiPackageName.Replace("BundleModule", "");
+            string DatasetNameWithFormat = msiPackageName.Replace("BundleModule", "");
             // For example, "BundleModuleDatasetX" becomes "Dataset_X". Both replacements are
             // case-sensitive and change every occurrence.
-            string PolishedString1 = PolishedString.Replace("Dataset", "Dataset_");
+            string DatasetName = DatasetNameWithFormat.Replace("Dataset", "Dataset_");
 
-            string encBackupPath = WixInstallBA.SetupModel.ExpandStringVariables((WixInstallBA.SetupModel.SafeStringVariable("ConfigurationDirectory")));
-            if (encBackupPath == null)
+            string configurationDirectory = WixInstallBA.SetupModel.ExpandStringVariables(WixInstallBA.SetupModel.SafeStringVariable("ConfigurationDirectory"));
+            if (configurationDirectory == null)
             {
                 throw new System.ArgumentNullException("path");
             }
-            encBackupPath = encBackupPath.Trim();
+            configurationDirectory = configurationDirectory.Trim();
 
-            string configDir = Path.Combine(encBackupPath, "Configuration");
+            string configDir = Path.Combine(configurationDirectory, "Configuration");
             string datasetsDir = Path.Combine(configDir, "Datasets");
             // The folder checked is ConfigurationDirectory\Configuration\Datasets\name.
-            var DatasetDirInConfigTobackup = Path.Combine(datasetsDir, PolishedString1);
+            var DatasetDirInConfigTobackup = Path.Combine(datasetsDir, DatasetName);
 
             if (Directory.Exists(DatasetDirInConfigTobackup))
             {
