@@ -36,8 +36,8 @@ namespace BackupDatasetExtension
             // ButtonClick_PageChangeNext with an empty RoutedEventArgs.
             if (!HasSelectedItems)
             {
-                RoutedEventArgs rea = new RoutedEventArgs();
-                ButtonClick_PageChangeNext(sender, rea);
+                RoutedEventArgs args = new RoutedEventArgs();
+                ButtonClick_PageChangeNext(sender, args);
             }
         }
         /// <summary>
@@ -145,7 +145,7 @@ namespace BackupDatasetExtension
 
             // This reads the shared BeDatasetBackupPackagesList, not the argument, so it matches
             // the result only when the caller passes that list, as the visibility handler does.
-            HasSelectedItems = WixInstallBA.WixInstallBA.SetupViewModel.BeDatasetBackupPackagesList.Count > 0 ? true : false;
+            HasSelectedItems = WixInstallBA.WixInstallBA.SetupViewModel.BeDatasetBackupPackagesList.Count > 0;
         }
 
         #region Page scripting

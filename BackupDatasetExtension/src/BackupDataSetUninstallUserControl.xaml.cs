@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using BackupDatasetExtension;
 
 namespace BackupDatasetExtension
 {
@@ -35,8 +34,8 @@ namespace BackupDatasetExtension
             // ButtonClick_PageChangeNext with an empty RoutedEventArgs.
             if (!HasSelectedItems)
             {
-                RoutedEventArgs rea = new RoutedEventArgs();
-                ButtonClick_PageChangeNext(sender, rea);
+                RoutedEventArgs args = new RoutedEventArgs();
+                ButtonClick_PageChangeNext(sender, args);
             }
         }
         /// <summary>
@@ -144,7 +143,7 @@ namespace BackupDatasetExtension
 
             // This reads the shared BeDatasetBackupPackagesList, not the argument, so it matches
             // the result only when the caller passes that list, as the visibility handler does.
-            HasSelectedItems = WixInstallBA.WixInstallBA.SetupViewModel.BeDatasetBackupPackagesList.Count > 0 ? true : false;
+            HasSelectedItems = WixInstallBA.WixInstallBA.SetupViewModel.BeDatasetBackupPackagesList.Count > 0;
         }
 
         #region Page scripting

@@ -37,8 +37,8 @@ namespace BackupDatasetExtension
             {
             if(!(HasSelectedItems))
                 {
-                    RoutedEventArgs The_Event_Args = new RoutedEventArgs();
-                    this.ButtonClick_PageChangeNext(sender, The_Event_Args);
+                    RoutedEventArgs args = new RoutedEventArgs();
+                    this.ButtonClick_PageChangeNext(sender, args);
                 }
             }
         
