@@ -203,8 +203,7 @@ namespace OBDInstallerExtension
             if (Directory.Exists(path))
             {
                 string configFolder = Path.Combine(path, subDir);
-                string pathConfigFolder = configFolder;
-                string pathToMove = Path.Combine(pathConfigFolder, DatasetName);
+                string pathToMove = Path.Combine(configFolder, DatasetName);
                 if (!Directory.Exists(pathToMove))
                     return isWorkSet;
 
@@ -229,7 +228,7 @@ namespace OBDInstallerExtension
 
                 WalkDirectoryTree(dirToMove, backupInfo, moveIt);
 
-                //Manite the Worksets backup
+                //Manage the Worksets backup
                 if (isWorkSet)
                 {
                     DirectoryInfo dirToMoveWS = null;
